@@ -361,8 +361,8 @@ public class GameQuizControl : MonoBehaviour
         // The game music is picked by the sound manager's switch result, one of two clips.
         SoundManager.GetInstance().ChangeBackgroundMusic(
             SoundManager.GetInstance().LaunchSwitchAndGetResult()
-                ? SoundManager.AudioClipID.AUDIO_CLIP_ID_MUSIC_7
-                : SoundManager.AudioClipID.AUDIO_CLIP_ID_MUSIC_8);
+                ? SoundManager.AudioClipID.AUDIO_CLIP_ID_MUSIC_2
+                : SoundManager.AudioClipID.AUDIO_CLIP_ID_MUSIC_3);
     }
 
     /// <summary>
@@ -403,13 +403,13 @@ public class GameQuizControl : MonoBehaviour
         GameObject goTextLaunchNormalCategory = GameObject.Find("TextLaunchNormalCategory");
         if (goTextLaunchNormalCategory != null)
         {
-            // The category text ID is found by offset from CATEGORY_00, so the category text IDs
+            // The category text ID is found by offset from TEST_TYPE_BRONZE, so the category text IDs
             // must run in the same order as the quiz levels. For example, level 3 reads
-            // TEXT_ID_QUIZ_CATEGORY_00 + 3.
+            // TEXT_ID_MENU_TEST_TYPE_BRONZE + 3.
             goTextLaunchNormalCategory.GetComponent<Text>().text =
                 mIsTestGame
                 ? " "
-                : TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_QUIZ_CATEGORY) + " " + TextManager.GetInstance().GetText((TextManager.TextID)((int)TextManager.TextID.TEXT_ID_QUIZ_CATEGORY_00 + (int)mQuizLevelForNormalMode));
+                : TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_QUIZ_CATEGORY) + " " + TextManager.GetInstance().GetText((TextManager.TextID)((int)TextManager.TextID.TEXT_ID_MENU_TEST_TYPE_BRONZE + (int)mQuizLevelForNormalMode));
         }
 
         GameObject goTextLaunchPointsNextRank = GameObject.Find("TextLaunchPointsNextRank");
@@ -586,7 +586,7 @@ public class GameQuizControl : MonoBehaviour
         mSuspenseResponseSeconds = 0.0f;
         mSuspenseSelectedChoiceNumber = 1;
         for (int choiceIndex = 0; choiceIndex < mButtonChoices.Count; ++choiceIndex)
-            mButtonChoices[choiceIndex].GetComponent<ButtonControl>().SetValidationValue(((mRightChoiceNumber - 1) == choiceIndex) ? ButtonControl.ValidationValue.VALIDATION_CORRECT : ButtonControl.ValidationValue.VALIDATION_INCORRECT);
+            mButtonChoices[choiceIndex].GetComponent<ButtonControl>().SetValidationValue(((mRightChoiceNumber - 1) == choiceIndex) ? ButtonControl.ValidationValue.VALIDATION_VALUE_HIT : ButtonControl.ValidationValue.VALIDATION_VALUE_MISS);
     }
 
     /// <summary>
@@ -1830,7 +1830,7 @@ public class GameQuizControl : MonoBehaviour
                     for (int choiceIndex = 0; choiceIndex < mButtonChoices.Count; ++choiceIndex)
                     {
                         mButtonChoices[choiceIndex].GetComponent<ButtonControl>().ResetColour();
-                        mButtonChoices[choiceIndex].GetComponent<ButtonControl>().SetValidationValue(((mRightChoiceNumber - 1) == choiceIndex) ? ButtonControl.ValidationValue.VALIDATION_CORRECT : ButtonControl.ValidationValue.VALIDATION_INCORRECT);
+                        mButtonChoices[choiceIndex].GetComponent<ButtonControl>().SetValidationValue(((mRightChoiceNumber - 1) == choiceIndex) ? ButtonControl.ValidationValue.VALIDATION_VALUE_HIT : ButtonControl.ValidationValue.VALIDATION_VALUE_MISS);
 
                         mButtonChoices[choiceIndex].GetComponentInChildren<Text>().text = questionToDraw.GetAnswer(choiceIndex);
                     }
@@ -1878,7 +1878,7 @@ public class GameQuizControl : MonoBehaviour
                     mButtonResponseExit.enabled = numberOfQuestionsLeft > 0;
                     mButtonResponseExit.gameObject.SetActive(numberOfQuestionsLeft > 0);
                     continueButtonTextColour.a = (numberOfQuestionsLeft > 0) ? continueButtonTextColour.a : 0.0f;
-                    mButtonResponseExit.GetComponentInChildren<Text>().color = continueButtonTextColour;
+                    mButtonResponseExit.GetComponentInChildren<Text>(true).color = continueButtonTextColour;
 
                     goUsedSelectableStartButton = mButtonResponseContinue.gameObject;
 

@@ -177,7 +177,7 @@ public class MenuTestControl : MonoBehaviour {
             mTextScore.text = s;
             GameObject secretCode = GameObject.Find("TextSecretCode");
             if (secretCode != null) {
-                secretCode.GetComponent<Text>().text = TextManager.GetInstance().GetText(isSelectionAllowed ? TextManager.TextID.TEXT_ID_MENU_TEST_OR_SECRET_CODE : TextManager.TextID.TEXT_ID_MENU_SECRET_CODE_NEEDED);
+                secretCode.GetComponent<Text>().text = TextManager.GetInstance().GetText(isSelectionAllowed ? TextManager.TextID.TEXT_ID_MENU_TEST_OR_SECRET_CODE : TextManager.TextID.TEXT_ID_MENU_TEST_SECRET_CODE);
             }
         }
     }
