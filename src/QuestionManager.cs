@@ -153,7 +153,6 @@ public class QuestionManager : Singleton<QuestionManager>
         {
             Debug.Log("Trying to read our XML");
             // Resources.Load paths omit the extension and are case sensitive on some platforms.
-            // The writer saves QuestionsEn/QuestionsEs while this loads QuestionsEN/QuestionsES.
             TextAsset xmlData = (TextAsset)Resources.Load(assetName, typeof(TextAsset));
            
             if (xmlData != null)
@@ -404,10 +403,10 @@ public class QuestionManager : Singleton<QuestionManager>
         switch (language)
         {
             case "en":
-                path = "XML/QuestionsEn.xml";
+                path = "XML/QuestionsEN.xml";
                 break;
             case "es":
-                path = "XML/QuestionsEs.xml";
+                path = "XML/QuestionsES.xml";
                 break;
         }
         // The code is rebuilt while writing, so it must start empty before the first question.

@@ -230,4 +230,46 @@ public class DataAndSettingsTests
         Assert.Equal("P11", scoreManager.GetScoreEntry(9).GetName());
         Assert.Equal(989, scoreManager.GetScoreEntry(9).GetScore());
     }
+
+    [Fact]
+    public void InTheEditorAMissingQuestionFileIsConvertedFromTheExportThenLoadedFromIt()
+    {
+        string xmlFolder = Application.dataPath + "/Resources/XML/";
+        string shippedFileMoved = Path.Combine(Path.GetTempPath(), "QuestionsES-" + Environment.ProcessId + ".xml");
+        File.Move(xmlFolder + "QuestionsES.xml", shippedFileMoved);
+        File.WriteAllText(xmlFolder + "Questions.xml",
+            "<preguntas><pregunta>" +
+            "<enunciadoIdioma idioma=\"en\">Formula of water?</enunciadoIdioma>" +
+            "<enunciadoIdioma idioma=\"es\">&lt;p&gt;¿Fórmula del agua?&lt;/p&gt;</enunciadoIdioma>" +
+            "<respuestaIdioma idioma=\"es\"><opcion1>H&lt;sub&gt;2&lt;/sub&gt;O</opcion1><opcion2>CO&lt;sub&gt;2&lt;/sub&gt;</opcion2>" +
+            "<opcion3>NaCl</opcion3><opcion4>Ca&lt;sup&gt;2+&lt;/sup&gt;</opcion4><explicacionCorta>Dos de hidrógeno.</explicacionCorta></respuestaIdioma>" +
+            "<tema ido=\"0000000001\"/><dificultad ido=\"0000000002\"/><autor nombre=\"Ana\" apellidos=\"Ruiz\"/><centro>Centro</centro><imagen>agua</imagen>" +
+            "</pregunta></preguntas>");
+        try
+        {
+            TestWorld.Reset();
+            Environment.SetEnvironmentVariable("UNITY_EDITOR", "1");
+            SingletonMonoBehaviour<GameManager>.CreateInstance();
+
+            Question question = Singleton<QuestionManager>.GetInstance().GetQuestion(0);
+            Assert.Equal(1, Singleton<QuestionManager>.GetInstance().GetQuestionCount());
+            Assert.Equal("¿Fórmula del agua?", question.GetQuestion());
+            Assert.Equal(new[] { "H₂O", "CO₂", "NaCl", "Ca²⁺" }, question.GetAnswers());
+            Assert.Equal(Question.DifficultyLevel.DIFFICULTY_LEVEL_MEDIUM, question.GetDifficultyLevel());
+            Assert.Equal("agua.jpg", question.GetImageName());
+
+            Singleton<ConfigurationManager>.GetInstance().SetLanguageID(ConfigurationManager.LanguageID.LANGUAGE_ID_SPANISH);
+
+            Assert.Contains("QuestionsES/EN Exists", TestWorld.GetLog());
+            Assert.Contains("CODES ARE EQUAL", TestWorld.GetLog());
+            Assert.Equal("H₂O", Singleton<QuestionManager>.GetInstance().GetQuestion(0).GetAnswer(0));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_EDITOR", null);
+            File.Delete(xmlFolder + "Questions.xml");
+            File.Delete(xmlFolder + "QuestionsES.xml");
+            File.Move(shippedFileMoved, xmlFolder + "QuestionsES.xml");
+        }
+    }
 }
