@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine: the frame loop, time and scenes.
 //
 // Host-side API (for the start program and the tests; Unity itself has no such class):
-//   Host.RunFrame()                   runs one frame (see below).
-//   Host.SetFrameSeconds(seconds)     the fixed time step of a frame, 1/60 s by default.
+//   Host.RunFrame()                   runs one frame of 1/60 s (see below).
 //   Host.IsQuitRequested()            true once Application.Quit has been called.
 //   Host.SetSceneLoadedCallback(cb)   cb(sceneName) runs inside SceneManager.LoadScene, after the
 //                                     old objects are gone: scene files are not read, so the host
@@ -22,7 +21,7 @@ namespace UnityEngine
         internal static List<(MonoBehaviour, string, float)> mInvokes = new List<(MonoBehaviour, string, float)>();
         internal static bool mIsQuitRequested;
         internal static Action<string> mSceneLoadedCallback;
-        private static float mFrameSeconds = 1f / 60f;
+        private const float FRAME_SECONDS = 1f / 60f;
 
         /// <summary>
         /// Advances the time by one step, then calls Start on behaviours not started yet, Update,
@@ -32,7 +31,7 @@ namespace UnityEngine
         /// </summary>
         public static void RunFrame()
         {
-            Time.Advance(mFrameSeconds);
+            Time.Advance(FRAME_SECONDS);
             mBehaviours.RemoveAll(b => !b);
             MonoBehaviour[] behaviours = mBehaviours.ToArray();
             foreach (MonoBehaviour behaviour in behaviours)
@@ -68,11 +67,6 @@ namespace UnityEngine
                     behaviour.SendMessage(methodName);
                 }
             }
-        }
-
-        public static void SetFrameSeconds(float seconds)
-        {
-            mFrameSeconds = seconds;
         }
 
         public static bool IsQuitRequested()

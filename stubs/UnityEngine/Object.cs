@@ -49,23 +49,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys at once (Unity waits for the end of the frame). A GameObject takes its children
-        /// and components with it.
-        /// </summary>
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject gameObject)
-            {
-                gameObject.DestroyTree(true);
-            }
-            else if (obj is Component component && component)
-            {
-                component.DestroyComponent(true);
-                component.gameObject.mComponents.Remove(component);
-            }
-        }
-
-        /// <summary>
         /// Keeps the root of the object's hierarchy through SceneManager.LoadScene.
         /// </summary>
         public static void DontDestroyOnLoad(Object target)

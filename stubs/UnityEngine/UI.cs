@@ -19,16 +19,6 @@ namespace UnityEngine.Events
             mListeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            mListeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            mListeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in mListeners.ToArray())
@@ -45,16 +35,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             mListeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            mListeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            mListeners.Clear();
         }
 
         public void Invoke(T0 arg0)
