@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,15 +17,7 @@ public class DataAndSettingsTests
     /// </summary>
     private static void RestartKeepingSettings()
     {
-        Host.Reset();
-        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-        {
-            Type baseType = type.BaseType;
-            if (baseType != null && baseType.IsGenericType && baseType.GetGenericArguments()[0] == type)
-            {
-                baseType.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
+        TestWorld.Restart();
         SingletonMonoBehaviour<GameManager>.CreateInstance();
     }
 

@@ -150,13 +150,9 @@ public class QuestionPackTests
         Assert.True(Packs().IsKidModeEnabled());
         Assert.Equal(new Color(0.03f, 0.53f, 0.78f), buttonKid.GetComponent<Image>().color);
         Assert.Equal("Kid1", buttonKid.transform.GetChild(0).GetComponent<Image>().sprite.name);
-        string settingsPath = Path.Combine(Application.persistentDataPath, "XML", "Settings.xml");
-        string settings = File.ReadAllText(settingsPath);
-        Assert.Contains("km=\"1\"", settings);
+        Assert.Contains("km=\"1\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "XML", "Settings.xml")));
 
-        TestWorld.Reset();
-        Directory.CreateDirectory(Path.GetDirectoryName(settingsPath));
-        File.WriteAllText(settingsPath, settings);
+        TestWorld.Restart();
         SingletonMonoBehaviour<GameManager>.CreateInstance();
 
         Assert.True(Packs().IsKidModeEnabled());

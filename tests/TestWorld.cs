@@ -24,17 +24,8 @@ public static class TestWorld
     /// </summary>
     public static void Reset()
     {
-        Host.Reset();
-        Host.SetSceneLoadedCallback(null);
+        Restart();
         PlayFab.PlayFabService.Reset();
-        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-        {
-            Type baseType = type.BaseType;
-            if (baseType != null && baseType.IsGenericType && baseType.GetGenericArguments()[0] == type)
-            {
-                baseType.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
         if (Directory.Exists(mPersistentDataPath))
         {
             Directory.Delete(mPersistentDataPath, true);
@@ -46,6 +37,23 @@ public static class TestWorld
         mErrorLog = new StringWriter();
         Console.SetOut(mLog);
         Console.SetError(mErrorLog);
+    }
+
+    /// <summary>
+    /// A new run of the game: no objects or managers, but what was saved stays.
+    /// </summary>
+    public static void Restart()
+    {
+        Host.Reset();
+        Host.SetSceneLoadedCallback(null);
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            Type baseType = type.BaseType;
+            if (baseType != null && baseType.IsGenericType && baseType.GetGenericArguments()[0] == type)
+            {
+                baseType.GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
     }
 
     /// <summary>
