@@ -151,10 +151,11 @@ public class MenuTestControl : MonoBehaviour {
             mSecretCodeBuffer = string.Empty;
             QuestionGroupManager.GetInstance().SetCurrentTestIndex(testIndexTarget);
             QuestionGroupManager.GetInstance().SetCurrentTestName(mOptionList[testIndexTarget]);
+            mButtonOK.interactable = true;
             mButtonOK.enabled = true;
             mButtonOK.gameObject.SetActive (true);
-            // OK is forced active because locked selections hide it; invoking its click moves on
-            // as if the player had pressed it.
+            // OK is forced interactable and active because locked selections disable and hide it;
+            // invoking its click moves on as if the player had pressed it.
             mButtonOK.onClick.Invoke ();
         }
     }

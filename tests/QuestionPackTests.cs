@@ -44,14 +44,19 @@ public class QuestionPackTests
         return button;
     }
 
+    // Under an interactable CanvasGroup; the code buttons are egoist, so they work while OK is locked
     private static Dropdown MakeTestMenu()
     {
-        Dropdown dropdown = TestWorld.MakeWithText<Dropdown>("DropdownTestSelection");
-        TestWorld.MakeButton("ButtonOK");
-        TestWorld.MakeButton("ButtonCancel");
+        GameObject canvas = TestWorld.Make("Canvas");
+        canvas.AddComponent<CanvasGroup>();
+        Dropdown dropdown = TestWorld.MakeWithText<Dropdown>("DropdownTestSelection", canvas);
+        TestWorld.MakeButton("ButtonOK", canvas);
+        TestWorld.MakeButton("ButtonCancel", canvas);
         for (int i = 0; i < 4; i++)
         {
-            TestWorld.MakeButton("ButtonCode" + i).GetComponent<ButtonControl>().mIsClickFlagUsed = true;
+            ButtonControl buttonCode = TestWorld.MakeButton("ButtonCode" + i, canvas).GetComponent<ButtonControl>();
+            buttonCode.mIsClickFlagUsed = true;
+            buttonCode.mIsEgoist = true;
         }
         foreach (string name in new[] { "TextWarning", "TextScore", "TextSecretCode", "TextMenuTestTitle" })
         {
@@ -230,6 +235,22 @@ public class QuestionPackTests
             Assert.Equal(i + 1, clicksOK);
         }
         Assert.True(GameObject.Find("ButtonOK").activeSelf);
+    }
+
+    [Fact]
+    public void ARightCodeTypedAfterPickingItsLockedTestLoadsTheQuizWithThatTest()
+    {
+        TestWorld.ResetWithManagers();
+        int testIndex = Packs().GetTestCollection().Count - 8;
+        Dropdown dropdown = MakeTestMenu();
+        GameObject.Find("ButtonOK").GetComponent<ButtonControl>().mSceneNameLoadedOnClick = "SceneGameQuiz";
+        dropdown.value = testIndex;
+
+        TypeCode(MenuTestControl.ACESS_CODE_1);
+        TestWorld.RunFrames(1);
+
+        Assert.Equal("SceneGameQuiz", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(testIndex, Packs().GetCurrentTestIndex());
     }
 
     [Fact]
