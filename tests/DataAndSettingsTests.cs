@@ -41,13 +41,13 @@ public class DataAndSettingsTests
         TextManager textManager = Singleton<TextManager>.GetInstance();
         QuestionManager questionManager = Singleton<QuestionManager>.GetInstance();
         Assert.Equal("Idioma", textManager.GetText(TextManager.TextID.TEXT_ID_MENU_OPTIONS_LANGUAGE));
-        Assert.Equal(70, questionManager.GetQuestionCount());
+        Assert.Equal(163, questionManager.GetQuestionCount());
         Assert.Equal("¿Cuál es el símbolo químico del oro?", questionManager.GetQuestion(0).GetQuestion());
 
         Singleton<ConfigurationManager>.GetInstance().SetLanguageID(ConfigurationManager.LanguageID.LANGUAGE_ID_ENGLISH);
 
         Assert.Equal("Language", textManager.GetText(TextManager.TextID.TEXT_ID_MENU_OPTIONS_LANGUAGE));
-        Assert.Equal(70, questionManager.GetQuestionCount());
+        Assert.Equal(163, questionManager.GetQuestionCount());
         Assert.Equal("What is the chemical symbol for gold?", questionManager.GetQuestion(0).GetQuestion());
         Assert.Equal(2, Regex.Matches(TestWorld.GetLog(), "CODES ARE EQUAL").Count);
         Assert.DoesNotContain("REWRITE", TestWorld.GetLog());

@@ -121,8 +121,12 @@ public class QuestionPackTests
         }
         Assert.Equal(new[] { 0, 1, 2, 3 }, rightChoiceIndexes.OrderBy(i => i).ToArray());
 
-        Packs().CreateQuestionPack(Level.SILVER, 2);
-        Assert.Equal(19, Packs().GetNumberOfQuestionsLeftBesidesOfCurrent());
+        // Four players get ten questions each at every level
+        foreach (Level level in halves.Keys)
+        {
+            Packs().CreateQuestionPack(level, 4);
+            Assert.Equal(40, PlayPack().Distinct().Count());
+        }
     }
 
     [Fact]
@@ -258,10 +262,10 @@ public class QuestionPackTests
     {
         TestWorld.ResetWithManagers();
 
-        Packs().CreateQuestionPackChallenge(100);
+        Packs().CreateQuestionPackChallenge(1000);
 
         List<Question> questions = PlayPack();
-        Assert.Equal(70, questions.Distinct().Count());
+        Assert.Equal(Singleton<QuestionManager>.GetInstance().GetQuestionCount(), questions.Distinct().Count());
 
         Packs().CreateQuestionPackChallenge(100);
         Packs().AdvanceQuestionIndex();

@@ -21,7 +21,7 @@ public class QuizTests
         GameObject canvas = TestWorld.Make("Canvas");
         MakePanel(canvas, "Launch", "TextLaunchTitle TextLaunchTest TextLaunchNormalCategory TextLaunchPointsNextRank ButtonLaunchOK ButtonLaunchCancel");
         MakePanel(canvas, "Turn", "TextTurnTitle ButtonTurnOK ImageTurnPlayer");
-        MakePanel(canvas, "Question", "ImageTimer ImageHit ImageMiss ImageQuestionPlayer ImageQuestionPlayerTag TextQuestionScore TextQuestion TextQuestionAuthor ButtonChoice1 ButtonChoice2 ButtonChoice3 ButtonChoice4");
+        MakePanel(canvas, "Question", "ImageTimer ImageHit ImageMiss ImageQuestionPlayer ImageQuestionPlayerTag ImageQuestionPicture TextQuestionScore TextQuestion TextQuestionAuthor ButtonChoice1 ButtonChoice2 ButtonChoice3 ButtonChoice4");
         MakePanel(canvas, "Response", "TextResponseScore TextResponseTitle TextResponseQuestion TextResponseShortExplanation ButtonResponseDetails ButtonResponseContinue ButtonResponseExit ImageResponsePlayerTag");
         MakePanel(canvas, "Details", "TextDetailsScore TextDetailsQuestion TextDetailsLongExplanation ButtonDetailsContinue ButtonDetailsExit ImageDetailsPlayerTag");
         MakePanel(canvas, "Review", "TextReviewTitle TextReviewScore TextReviewRankIncreased TextReviewSecretCode TextReviewPointsNextRank ButtonReviewOK SliderReviewHit SliderReviewAnswerTime ImageReviewPlayerTag");
@@ -168,6 +168,8 @@ public class QuizTests
         TestWorld.RunFrames(2);
         Assert.Equal("SceneMenuMain", SceneManager.GetActiveScene().name);
         AssertNoExceptionSinceStart();
+        // Every question names its picture with the extension
+        Assert.DoesNotContain("File extension expected", TestWorld.GetErrorLog());
     }
 
     [Fact]
@@ -199,7 +201,7 @@ public class QuizTests
     public void PlayersTakeTurnsAndTheWinnerPanelNamesTheHighestScorer()
     {
         TestWorld.ResetWithManagers();
-        // Rank 1 plays silver: a pack of 20 from two pools of 14
+        // Rank 1 plays silver: a pack of 20, half easy and half medium
         ScoreManager.GetInstance().IncreaseRankPointsAndGetIsRankIncreased(2000);
         PlayerManager.GetInstance().SetNumberOfPlayersToBeCreated(2);
         string playerInitial = GetText(TextManager.TextID.TEXT_ID_QUIZ_PLAYER_INITIAL);

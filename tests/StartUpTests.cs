@@ -36,7 +36,7 @@ public class StartUpTests
         Assert.NotNull(Singleton<SoundManager>.GetInstance());
         // No settings yet: Spanish, as the defaults say
         Assert.Equal("Español", Singleton<TextManager>.GetInstance().GetText(TextManager.TextID.TEXT_ID_LANGUAGE_ES));
-        Assert.Equal(70, Singleton<QuestionManager>.GetInstance().GetQuestionCount());
+        Assert.Equal(163, Singleton<QuestionManager>.GetInstance().GetQuestionCount());
         Assert.Contains("CODES ARE EQUAL", TestWorld.GetLog());
     }
 
