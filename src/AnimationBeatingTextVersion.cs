@@ -255,10 +255,10 @@ public class AnimationBeatingTextVersion : MonoBehaviour
                     }
                 }
 
-                // The crossing frame was drawn from the pre-crossing time. Storing the
-                // post-crossing time puts the next frame's "before" value past the boundary, so
-                // the same crossing is not detected again.
-                if (isFreezingStartingNow || isFreezingAtEndStartingNow) //if the freezing frame occurred (one single frame)
+                // When a hold starts, the crossing frame was drawn from the pre-crossing time.
+                // Storing the post-crossing time puts the next frame's "before" value past the
+                // boundary, so the same crossing is not detected again.
+                if ((isFreezingStartingNow || isFreezingAtEndStartingNow) && mIsFrozenHalfway == true) //if the freezing frame occurred (one single frame)
                 {
                     mSecondsPassed = secondsPassedAfter;
                 }

@@ -527,6 +527,19 @@ public class NavigationTests
     }
 
     [Fact]
+    public void ABeatWithoutHoldsCountsEachCycleOnceAndStopsAfterTheLast()
+    {
+        TestWorld.Reset();
+        AnimationBeatingTextVersion beat = TestWorld.Make<AnimationBeatingTextVersion>("TextBeating");
+        beat.mMaximumNumberOfCycles = 3;
+
+        TestWorld.RunSeconds(2.5f);
+        Assert.Equal(2, beat.GetNumberOfCyclesPassed());
+        TestWorld.RunSeconds(1.0f);
+        Assert.Equal(3, beat.GetNumberOfCyclesPassed());
+    }
+
+    [Fact]
     public void TheScreenshotKeyWritesAnImageOnlyInTheEditor()
     {
         TestWorld.Reset();
