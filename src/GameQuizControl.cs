@@ -1373,7 +1373,7 @@ public class GameQuizControl : MonoBehaviour
             // reset flag because the same button might have been enabled and selected on a another panel before entering here
             mButtonExitCancel.GetComponent<ButtonControl>().ResetClickFlag();
             
-            // The OK label reads "accept" only when exit was entered from the review of a test or
+            // The OK label reads "accept" only when exit was entered from the end of a test or
             // logged-in game. That tells Cancel which panel to go back to.
             if (mIsTestGame)
             {
@@ -1381,7 +1381,7 @@ public class GameQuizControl : MonoBehaviour
             }
             else if (NetClientManager.GetInstance().IsLoggedIn())
             {
-                RequestChangeStatus((mButtonExitOK.GetComponentInChildren<Text>().text == TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_GENERAL_ACCEPT)) ? QuizStatus.QUIZ_STATUS_RANKING : QuizStatus.QUIZ_STATUS_RANKING);
+                RequestChangeStatus((mButtonExitOK.GetComponentInChildren<Text>().text == TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_GENERAL_ACCEPT)) ? QuizStatus.QUIZ_STATUS_RANKING : QuizStatus.QUIZ_STATUS_RESPONSE);
             }
             else
             {
@@ -2056,10 +2056,10 @@ public class GameQuizControl : MonoBehaviour
                 break;
 
             case QuizStatus.QUIZ_STATUS_EXIT:
-                // Only an exit from the review of a test or logged-in game relabels the panel as
-                // finish-test. UpdateStatusExit uses the "accept" label to pick where Cancel goes
-                // back to.
-                if (mCurrentQuizStatus == QuizStatus.QUIZ_STATUS_REVIEW)
+                // Only an exit from the end of a test (its review) or of a logged-in game (its
+                // ranking) relabels the panel as finish-test. UpdateStatusExit uses the "accept"
+                // label to pick where Cancel goes back to.
+                if (mCurrentQuizStatus == QuizStatus.QUIZ_STATUS_REVIEW || mCurrentQuizStatus == QuizStatus.QUIZ_STATUS_RANKING)
                 {
                     if (mIsTestGame || NetClientManager.GetInstance().IsLoggedIn())
                     {

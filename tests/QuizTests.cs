@@ -274,6 +274,35 @@ public class QuizTests
     }
 
     [Fact]
+    public void SignedInCancelOnTheExitPanelGoesBackToTheResponseOrTheRankingItWasOpenedFrom()
+    {
+        TestWorld.ResetWithManagers();
+        PlayerManager.GetInstance().SetLocalPlayerNickname("Ann");
+        PlayerManager.GetInstance().SetCurrentGameName("Global");
+        NetClientManager.GetInstance().Request(NetClientManager.RequestType.REQUEST_TYPE_REQUEST_SIGN_IN, "secret1");
+        StartGame();
+
+        AnswerQuestion(true);
+        Click("ButtonResponseExit");
+        WaitFor("Exit");
+        Click("ButtonExitCancel");
+        WaitFor("Response");
+
+        // A miss ends a signed-in game: its review, then the ranking
+        Click("ButtonResponseContinue");
+        AnswerQuestion(false);
+        Click("ButtonResponseContinue");
+        WaitFor("Review");
+        Click("ButtonReviewOK");
+        WaitFor("Ranking");
+        Click("ButtonRankingOK");
+        WaitFor("Exit");
+        Click("ButtonExitCancel");
+        WaitFor("Ranking");
+        AssertNoExceptionSinceStart();
+    }
+
+    [Fact]
     public void TheDetailsAreOfferedOnlyForALongExplanationOfTenCharactersOrMore()
     {
         TestWorld.ResetWithManagers();
