@@ -212,9 +212,10 @@ public class NetClientManager : Singleton<NetClientManager> {
     }
 
     /// <summary>
-    /// Only PART_2 is marked failed, so GET_LEADERBOARD stays WAITING after this failure.
+    /// GET_LEADERBOARD, still WAITING for this second query, fails with it.
     /// </summary>
     private void OnGetLeaderboardPart2Failed() {
+        mRequestsPending[(int)RequestType.REQUEST_TYPE_REQUEST_GET_LEADERBOARD] = RequestStatus.REQUEST_STATUS_FAIL;
         mRequestsPending[(int)RequestType.REQUEST_TYPE_REQUEST_GET_LEADERBOARD_PART_2] = RequestStatus.REQUEST_STATUS_FAIL;
         UnityEngine.Debug.LogError("ERROR: Player Leaderboard Retrieval Failed.");
     }
@@ -228,13 +229,16 @@ public class NetClientManager : Singleton<NetClientManager> {
     }
 
     public void RetrieveLeaderBoardForTournament(string boardName) {
-        // Runs outside the status table: nothing is marked WAITING, and a failure sets
-        // GET_LEADERBOARD to FAIL even though it was never requested.
+        // Runs outside the status table: nothing is marked WAITING, so a failure is only logged.
         PlayfabManager.RetrieveLeaderboard(boardName, OnGetLeaderboardForTournamentSuccess,
-            OnGetLeaderboardFailed, 10);
+            OnGetLeaderboardForTournamentFailed, 10);
     }
 
     private void OnGetLeaderboardForTournamentSuccess() {
+    }
+
+    private void OnGetLeaderboardForTournamentFailed() {
+        UnityEngine.Debug.LogError("ERROR: Leaderboard Retrieval Failed.");
     }
 
     /// <summary>
