@@ -38,7 +38,8 @@ public class ScreenFading : MonoBehaviour
 
     void OnGUI()
     {
-        if (mIsUpdatePending)
+        // OnGUI runs for several events a frame; the fade moves once, on the repaint
+        if (mIsUpdatePending && Event.current.type == EventType.Repaint)
         {
             mCurrentAlphaValue += (mIsAlphaIncreasing ? 1.0f : -1.0f) * mFadingVelocityFactor * (mIsFadeInFirstUpdatePending ? 0 : Time.deltaTime);
             mCurrentAlphaValue = Mathf.Clamp01(mCurrentAlphaValue);

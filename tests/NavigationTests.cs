@@ -57,10 +57,11 @@ public class NavigationTests
         SceneManager.LoadScene("SceneMenuMain");
         TestWorld.RunSeconds(1.5f);
 
+        // The fade-out takes a second, however many GUI events a frame has
         Click("ButtonOptions");
-        TestWorld.RunSeconds(0.5f);
+        TestWorld.RunSeconds(0.9f);
         Assert.Equal("SceneMenuMain", GetSceneName());
-        TestWorld.RunSeconds(0.6f);
+        TestWorld.RunSeconds(0.2f);
         Assert.Equal("SceneMenuOptions", GetSceneName());
         Assert.False(File.Exists(settingsPath));
 

@@ -267,6 +267,22 @@ namespace UnityEngine
         }
     }
 
+    public enum EventType
+    {
+        Layout,
+        Repaint
+    }
+
+    /// <summary>
+    /// The GUI event that OnGUI is handling: each frame a Layout event, then a Repaint event.
+    /// </summary>
+    public class Event
+    {
+        public static Event current { get; internal set; }
+
+        public EventType type { get; internal set; }
+    }
+
     public static class Screen
     {
         public static int width { get; } = 1920;

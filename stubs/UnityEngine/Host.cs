@@ -25,7 +25,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Advances the time by one step, then calls Start on behaviours not started yet, Update,
-        /// the Invokes that are due and OnGUI, on enabled behaviours of active objects. Behaviours
+        /// the Invokes that are due and OnGUI (for a Layout event, then for a Repaint event), on
+        /// enabled behaviours of active objects. Behaviours
         /// added during the frame start on the next one. Input pressed for this frame is then
         /// cleared.
         /// </summary>
@@ -54,7 +55,11 @@ namespace UnityEngine
                     }
                 }
             }
-            SendToStarted(behaviours, "OnGUI");
+            foreach (EventType eventType in new[] { EventType.Layout, EventType.Repaint })
+            {
+                Event.current = new Event { type = eventType };
+                SendToStarted(behaviours, "OnGUI");
+            }
             Input.ClearFrame();
         }
 
