@@ -48,9 +48,9 @@ public class ButtonControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	private ValidationValue mValidationValue;
 	/// <summary>
 	/// Static, so it persists across scene loads and is shared by every button; it holds the scene
-	/// that was active before the last non-reload navigation.
+	/// that was active before the last non-reload navigation; before any, going back quits.
 	/// </summary>
-	private static string mPreviousSceneName = "QUIT";
+	private static string mPreviousSceneName = SCENE_NAME_QUIT;
 	private bool mIsClickFlagOn = false;
 	private bool mIsBlockedDueToSceneChange = false;
 
@@ -91,7 +91,7 @@ public class ButtonControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 					ConfigurationManager configurationManager = Singleton<ConfigurationManager>.GetInstance();
 					configurationManager.SaveConfiguration();
 				}
-				if (mSceneNameLoadedOnClick == SCENE_NAME_QUIT)
+				if (mSceneNameLoadedOnClick == SCENE_NAME_QUIT || (mSceneNameLoadedOnClick == SCENE_NAME_PREVIOUS && mPreviousSceneName == SCENE_NAME_QUIT))
 				{
 					Application.Quit();
 					return;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -76,6 +77,23 @@ public class NavigationTests
         TestWorld.RunSeconds(1.2f);
         Assert.True(Host.IsQuitRequested());
         AssertNoScriptException();
+    }
+
+    [Fact]
+    public void BackBeforeAnySceneWasLeftQuits()
+    {
+        TestWorld.ResetWithManagers();
+        // A new run: ButtonControl's static initializer runs again, as when the game starts
+        DynamicMethod rerunInitializer = new DynamicMethod("RerunInitializer", null, null, typeof(ButtonControl), true);
+        rerunInitializer.GetILGenerator().Emit(OpCodes.Call, typeof(ButtonControl).TypeInitializer);
+        rerunInitializer.GetILGenerator().Emit(OpCodes.Ret);
+        rerunInitializer.Invoke(null, null);
+        MakeSceneButton("ButtonBack", "_BACK");
+        TestWorld.RunFrames(1);
+
+        Click("ButtonBack");
+        TestWorld.RunFrames(2);
+        Assert.True(Host.IsQuitRequested());
     }
 
     [Fact]
