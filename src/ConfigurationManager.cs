@@ -69,8 +69,8 @@ public class ConfigurationManager : Singleton<ConfigurationManager>
     {
         //  Default values to work with
         string defaultLanguageID = "";
-        string defaultEffectsVolume = "0.0f";
-        string defaultMusicVolume = "0.0f";
+        string defaultEffectsVolume = "0.0";
+        string defaultMusicVolume = "0.0";
         string defaultNickname = PlayerManager.NICKNAME_INVALID;
         string defaultPass = "";
         string defaultAdditionalInfo = "";

@@ -59,11 +59,12 @@ public class MenuTestControl : MonoBehaviour {
                 if (dropdownList != null) {
                     RectTransform content = dropdownList.transform.GetChild (0).transform.GetChild (0).GetComponent<RectTransform>();
                     if (content != null) {
-                        if (dropdownList.GetComponentInChildren<Scrollbar> () != null && content.transform.childCount > 1) {
+                        if (dropdownList.GetComponentInChildren<Scrollbar> () != null && content.transform.childCount > 2) {
                             // Scrolls the opened list so the selected row is in view; value 1 is
-                            // the top, so index 0 gives 1 and the last of N rows gives 0. The
-                            // childCount > 1 guard keeps the divisor non-zero.
-                            dropdownList.GetComponentInChildren<Scrollbar> ().value = (float)(content.transform.childCount - 1 - mDropdownTestSelectionSelectedIndex) / (float)(content.transform.childCount - 1);
+                            // the top, so index 0 gives 1 and the last row gives 0. Row 0 is the
+                            // template, so the last index is childCount - 2; the childCount > 2
+                            // guard keeps the divisor non-zero.
+                            dropdownList.GetComponentInChildren<Scrollbar> ().value = (float)(content.transform.childCount - 2 - mDropdownTestSelectionSelectedIndex) / (float)(content.transform.childCount - 2);
                         }
                         // Row 0 of the list content is skipped, so row i maps to option i - 1;
                         // locked tests are shown in red.

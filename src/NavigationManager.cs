@@ -95,13 +95,13 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
         // The cursor and the outline wave are detached.
         mImageNavigation = null;
         mImageNavigationWave = null;
-        ClearCurrentSelectable();
 
         // Dpad held operations are cancelled.
         SetDPadPressed(false);
-        // Unlocking restores the unlocked outline colour on the current selectable, if any
-        // remains.
+        // Unlocking restores the unlocked outline colour on the current selectable before it is
+        // cleared.
         LockCurrentSelectable(false);
+        ClearCurrentSelectable();
 
         // The selectable is released.
         mIsCurrentSelectableLocked = false;
@@ -749,8 +749,8 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
         Dropdown dropdown = mCurrentSelectable.GetComponent<Dropdown>();
 
         // Maps the highlighted index onto 1..0 from top to bottom. With 5 options, index 0 gives
-        // 1, index 2 gives 1 - 2/4 = 0.5, and index 4 gives 0.
-        float dropdownVerticalValue1 = 1 - (mDropdownCurrentValue * 1f) / (dropdown.options.Count - 1);
+        // 1, index 2 gives 1 - 2/4 = 0.5, and index 4 gives 0; a single option stays at 1.
+        float dropdownVerticalValue1 = dropdown.options.Count > 1 ? 1 - (mDropdownCurrentValue * 1f) / (dropdown.options.Count - 1) : 1;
         if (dropdown.GetComponentInChildren<Scrollbar>())
         {
             dropdown.GetComponentInChildren<Scrollbar>().transform.GetChild(0).GetChild(0).GetComponent<RectTransform>().anchorMin = new Vector2(0, dropdownVerticalValue1);            // Dropdown cursor displacement.

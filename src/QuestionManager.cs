@@ -792,6 +792,8 @@ public class QuestionManager : Singleton<QuestionManager>
         catch (Exception e)
         {
             Debug.LogError("There was an error loading XML file" + e);
+            // Thrown on, so LoadQuestions writes no built file from an empty or partial list.
+            throw;
         }
     }
 
@@ -885,9 +887,9 @@ public class QuestionManager : Singleton<QuestionManager>
         {
             string[] separators = new string[] {"<sub>", "</sub>"};            
             // Splitting on the tag pairs leaves text outside the tags at even positions and inside
-            // at odd positions. RemoveEmptyEntries breaks this when text starts with a tag:
-            // "<sub>2</sub>O" becomes ["2","O"] and the wrong part converts.
-            string[] originalString = source.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+            // at odd positions. Empty parts are kept for that: "<sub>2</sub>O" becomes
+            // ["","2","O"].
+            string[] originalString = source.Split(separators, StringSplitOptions.None);
             for(int i = 0; i < originalString.Length; i++)
             {
                 if (i % 2 == 1)
@@ -905,7 +907,7 @@ public class QuestionManager : Singleton<QuestionManager>
         if(source.Contains("<sup>"))
         {
             string[] separators = new string[] {"<sup>", "</sup>"};
-            string[] originalString = source.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+            string[] originalString = source.Split(separators, StringSplitOptions.None);
             for(int i = 0; i < originalString.Length; i++)
             {
                 if (i % 2 == 1)

@@ -29,9 +29,8 @@ public class StartUpObject : MonoBehaviour
 		// Screenshots are taken only when the configuration reports the editor platform.
 		if (Input.GetKeyDown(mScreenshotKeyCode) && Singleton<ConfigurationManager>.GetInstance().IsCurrentPlatformEditor() == true)
 		{
-			// The name uses only the milliseconds field (0 to 999), so two captures can share a
-			// name and overwrite each other.
-			ScreenCapture.CaptureScreenshot(Application.dataPath + "/Resources/Images/" + System.DateTime.Now.Millisecond.ToString() + ".png");
+			// The name is the time in ticks, so each capture keeps its own file.
+			ScreenCapture.CaptureScreenshot(Application.dataPath + "/Resources/Images/" + System.DateTime.Now.Ticks.ToString() + ".png");
 		}
 	}
 
