@@ -375,13 +375,22 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
         for (int i = 0; i < mPressedButtons.Count; i ++)
         {
             // Each simulated press is held for 0.075 s before pointer-up and onClick fire, so the
-            // pressed transition can show.
-            if (Time.time - mPressedButtons[i].Value > 0.075f)
+            // pressed transition can show. A button a scene load destroyed meanwhile is dropped,
+            // and one that a pointer could not click, such as on a panel that is not interactable,
+            // is released unclicked.
+            if (mPressedButtons[i].Key == null)
+            {
+                mPressedButtons.RemoveAt(i);
+            }
+            else if (Time.time - mPressedButtons[i].Value > 0.075f)
             {
                 ExecuteEvents.Execute(mPressedButtons[i].Key.gameObject, 
                                       new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 
-                mPressedButtons[i].Key.onClick.Invoke();
+                if (mPressedButtons[i].Key.IsInteractable())
+                {
+                    mPressedButtons[i].Key.onClick.Invoke();
+                }
                 mPressedButtons.RemoveAt(i);
             }
         }

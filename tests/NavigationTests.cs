@@ -297,6 +297,12 @@ public class NavigationTests
         Assert.Equal(0, clicks);
         TestWorld.RunFrames(2);
         Assert.Equal(1, clicks);
+
+        // A press while its panel is not interactable, as while the panel fades out, clicks nothing
+        options.transform.SetParent(TestWorld.Make<CanvasGroup>("PanelGUIResponse").transform);
+        options.GetComponentInParent<CanvasGroup>().interactable = false;
+        Press("Fire1", 6);
+        Assert.Equal(1, clicks);
         AssertNoScriptException();
     }
 

@@ -123,6 +123,22 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
+        /// <summary>
+        /// Interactable itself and under no CanvasGroup that is not.
+        /// </summary>
+        public bool IsInteractable()
+        {
+            for (Transform current = transform; current != null; current = current.parent)
+            {
+                CanvasGroup group = current.gameObject.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable)
+                {
+                    return false;
+                }
+            }
+            return interactable;
+        }
+
         public Navigation navigation { get; set; } = new Navigation { mode = Navigation.Mode.Automatic };
     }
 
