@@ -26,9 +26,8 @@ namespace UnityEngine
         /// <summary>
         /// Advances the time by one step, then calls Start on behaviours not started yet, Update,
         /// the Invokes that are due and OnGUI (for a Layout event, then for a Repaint event), on
-        /// enabled behaviours of active objects. Behaviours
-        /// added during the frame start on the next one. Input pressed for this frame is then
-        /// cleared.
+        /// enabled behaviours of active objects. Behaviours added during the frame start on the
+        /// next one. Input pressed for this frame is then cleared.
         /// </summary>
         public static void RunFrame()
         {
