@@ -185,8 +185,8 @@ public class QuestionManager : Singleton<QuestionManager>
     {
         string questionText = "";
         List<string> answerList = new List<string>(4);
-        string miniQuestion = "";
-        string longQuestion = "";
+        string shortExplanation = "";
+        string longExplanation = "";
         string author = "";
         string center = "";
         string image = "";
@@ -203,7 +203,7 @@ public class QuestionManager : Singleton<QuestionManager>
             {
                 if (reader != null)
                 {
-                    int num = 1;
+                    int questionNumber = 1;
                     while (reader.Read())
                     {
                         // Name is also "Question" on end tags, but those carry no attributes, so
@@ -213,29 +213,30 @@ public class QuestionManager : Singleton<QuestionManager>
                             questionText = reader.GetAttribute("Wording");
 
                             // Check code is built by taking one character of the wording at
-                            // position num % length, with num starting at 1 for the first
-                            // question. Example: for question 3 with a 10-char wording, char index
-                            // 3 is appended. An empty wording throws DivideByZeroException here,
-                            // which the outer catch logs, ending the load.
-                            addToCRC(questionText[num % questionText.Length]); 
+                            // position questionNumber % length, with questionNumber starting at 1
+                            // for the first question. Example: for question 3 with a 10-char
+                            // wording, char index 3 is appended. An empty wording throws
+                            // DivideByZeroException here, which the outer catch logs, ending the
+                            // load.
+                            addToCRC(questionText[questionNumber % questionText.Length]); 
 
 
                             for (int i = 0; i < 4; i++)
                             {
-                                // Each answer i uses offset num + i + 1, so for question 1 answers
-                                // 0..3 sample positions 2, 3, 4 and 5 modulo their own lengths.
+                                // Each answer i uses offset questionNumber + i + 1, so for question 1
+                                // answers 0..3 sample positions 2, 3, 4 and 5 modulo their own lengths.
                                 // This must match the writer exactly or the codes will differ.
-                                int hehe = num + (i + 1);
+                                int answerOffset = questionNumber + (i + 1);
                                 // Answer0 to Answer3 are read unconditionally, so a missing
                                 // attribute gives null and the next line throws, aborting the rest
                                 // of the file.
                                 answerList.Add(reader.GetAttribute("Answer" + i));
 
-                                addToCRC(answerList[i][hehe % answerList[i].Length]);
+                                addToCRC(answerList[i][answerOffset % answerList[i].Length]);
                             }
 
-                            miniQuestion = reader.GetAttribute("ShortExplanation");
-                            longQuestion = reader.GetAttribute("LongExplanation");
+                            shortExplanation = reader.GetAttribute("ShortExplanation");
+                            longExplanation = reader.GetAttribute("LongExplanation");
 
                             string subjectString = reader.GetAttribute("Theme");
                             subject = GetSubjectFromTheme(subjectString);
@@ -247,12 +248,12 @@ public class QuestionManager : Singleton<QuestionManager>
                             author = reader.GetAttribute("Author");
                             center = reader.GetAttribute("Center");
                             image = reader.GetAttribute("Image");
-                            mQuestions.Add(new Question(questionText, answerList, miniQuestion, longQuestion, author, center, image, difficulty, subject));
+                            mQuestions.Add(new Question(questionText, answerList, shortExplanation, longExplanation, author, center, image, difficulty, subject));
                             // The same answer list instance is passed to every Question and then
                             // cleared, so the answers survive only if the Question constructor
                             // takes its own copy.
                             answerList.Clear();
-                            num++;
+                            questionNumber++;
                         }
                         else if (reader.Name == "Random")
                         {
@@ -295,8 +296,8 @@ public class QuestionManager : Singleton<QuestionManager>
     {
         string questionText = "";
         List<string> answerList = new List<string>(4);
-        string miniQuestion = "";
-        string longQuestion = "";
+        string shortExplanation = "";
+        string longExplanation = "";
         string author = "";
         string center = "";
         string image = "";
@@ -316,31 +317,31 @@ public class QuestionManager : Singleton<QuestionManager>
                 if (reader != null)
                 {
                     Debug.Log("XML READER IS NOT NULL");
-                    int num = 1;
+                    int questionNumber = 1;
                     while (reader.Read())
                     {
                         if ((reader.Name == "Question") && reader.HasAttributes)
                         {
                             questionText = reader.GetAttribute("Wording");
 
-                            // Same check code sampling as the editor loader: wording char at num %
-                            // length, answer i at (num + i + 1) % length. Keep all four readers
-                            // and writers in step.
-                            addToCRC(questionText[num % questionText.Length]); 
+                            // Same check code sampling as the editor loader: wording char at
+                            // questionNumber % length, answer i at (questionNumber + i + 1) % length.
+                            // Keep all four readers and writers in step.
+                            addToCRC(questionText[questionNumber % questionText.Length]); 
 
 
                             for (int i = 0; i < 4; i++)
                             {
-                                int hehe = num + (i + 1);
+                                int answerOffset = questionNumber + (i + 1);
                                 answerList.Add(reader.GetAttribute("Answer"+i));
 
-                                addToCRC(answerList[i][hehe % answerList[i].Length]);
+                                addToCRC(answerList[i][answerOffset % answerList[i].Length]);
                             }
 
                             
                             
-                            miniQuestion = reader.GetAttribute("ShortExplanation");
-                            longQuestion = reader.GetAttribute("LongExplanation");
+                            shortExplanation = reader.GetAttribute("ShortExplanation");
+                            longExplanation = reader.GetAttribute("LongExplanation");
                             
                             string subjectString = reader.GetAttribute("Theme");
                             subject = GetSubjectFromTheme(subjectString);
@@ -352,9 +353,9 @@ public class QuestionManager : Singleton<QuestionManager>
                             author = reader.GetAttribute("Author");
                             center = reader.GetAttribute("Center");
                             image = reader.GetAttribute("Image");
-                            mQuestions.Add(new Question(questionText, answerList, miniQuestion, longQuestion, author, center, image, difficulty, subject));
+                            mQuestions.Add(new Question(questionText, answerList, shortExplanation, longExplanation, author, center, image, difficulty, subject));
                             answerList.Clear();
-                            num++;
+                            questionNumber++;
                         }
                         else if(reader.Name == "Random")
                         {
@@ -397,7 +398,7 @@ public class QuestionManager : Singleton<QuestionManager>
         }
     }
 
-    private void WriteQuestionsXMLFromArrayForEditor(List<Question> _Questions, string language)
+    private void WriteQuestionsXMLFromArrayForEditor(List<Question> questions, string language)
     {
         string path = "";
         switch (language)
@@ -422,31 +423,31 @@ public class QuestionManager : Singleton<QuestionManager>
         using (XmlWriter writer = XmlWriter.Create(Application.dataPath + "/Resources/" + path, settings))
         {
 
-            int nn = 0;
-            int num = 1;
+            int questionID = 0;
+            int questionNumber = 1;
             writer.WriteStartDocument();
             writer.WriteStartElement("Questions");
             try
             {
-                foreach (Question question in _Questions)
+                foreach (Question question in questions)
                 {
                     writer.WriteStartElement("Question");
                     // The ID attribute is written for reference only; the loaders never read it.
-                    writer.WriteAttributeString("ID", nn.ToString());
+                    writer.WriteAttributeString("ID", questionID.ToString());
                     writer.WriteAttributeString("Wording", question.GetQuestion());
 
-                    string a = question.GetQuestion();
-                    // Sampling must match the loaders: wording char at num % length, then answer i
-                    // at (num + i + 1) % length, num starting at 1.
-                    addToCRC(a[num % a.Length]);
+                    string wording = question.GetQuestion();
+                    // Sampling must match the loaders: wording char at questionNumber % length, then
+                    // answer i at (questionNumber + i + 1) % length, questionNumber starting at 1.
+                    addToCRC(wording[questionNumber % wording.Length]);
                     List<string> answers = question.GetAnswers();
                     for (int i = 0; i < answers.Count; i++)
                     {
                         writer.WriteAttributeString("Answer" + i, answers[i]);
 
-                        string c = answers[i];
-                        int hehe = num + (i + 1);
-                        addToCRC(c[hehe % c.Length]);
+                        string answer = answers[i];
+                        int answerOffset = questionNumber + (i + 1);
+                        addToCRC(answer[answerOffset % answer.Length]);
                     }
 
                     writer.WriteAttributeString("ShortExplanation", question.GetShortExplanation());
@@ -457,8 +458,8 @@ public class QuestionManager : Singleton<QuestionManager>
                     writer.WriteAttributeString("Center", question.GetCenter());
                     writer.WriteAttributeString("Image", question.GetImageName());
                     writer.WriteEndElement();
-                    num++;
-                    nn++;
+                    questionNumber++;
+                    questionID++;
 
                 }
 
@@ -478,7 +479,7 @@ public class QuestionManager : Singleton<QuestionManager>
         }
     }
 
-    private void WriteQuestionsXMLFromArray(List<Question> _Questions, string language)
+    private void WriteQuestionsXMLFromArray(List<Question> questions, string language)
     {
         string path = "";
         switch (language)
@@ -494,33 +495,32 @@ public class QuestionManager : Singleton<QuestionManager>
 
         // The persistent XML folder may not exist on first run, and XmlWriter.Create would fail on
         // the missing directory.
-        DirectoryInfo di = new DirectoryInfo(Application.persistentDataPath + "/XML");
-        if(!di.Exists)
-            di.Create();
+        DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath + "/XML");
+        if(!directoryInfo.Exists)
+            directoryInfo.Create();
         XmlWriterSettings settings = new XmlWriterSettings();
         settings.Indent = true;
         settings.NewLineOnAttributes = true;
         using(XmlWriter writer = XmlWriter.Create(Path.Combine(Application.persistentDataPath, path), settings))
         {
-            int nn = 0;
-            int num = 1;
+            int questionNumber = 1;
             writer.WriteStartDocument();
             writer.WriteStartElement("Questions");
-            foreach (Question question in _Questions)
+            foreach (Question question in questions)
             {
                 writer.WriteStartElement("Question");
                 writer.WriteAttributeString("Wording", question.GetQuestion());
 
-                string a = question.GetQuestion();
-                addToCRC(a[num % a.Length]);
+                string wording = question.GetQuestion();
+                addToCRC(wording[questionNumber % wording.Length]);
                 List<string> answers = question.GetAnswers();
                 for (int i = 0; i < answers.Count; i++)
                 {
                     writer.WriteAttributeString("Answer" + i, answers[i]);
 
-                    string c = answers[i];
-                    int hehe = num + (i + 1);
-                    addToCRC(c[hehe % c.Length]);
+                    string answer = answers[i];
+                    int answerOffset = questionNumber + (i + 1);
+                    addToCRC(answer[answerOffset % answer.Length]);
                 }
 
                 writer.WriteAttributeString("ShortExplanation", question.GetShortExplanation());
@@ -531,8 +531,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 writer.WriteAttributeString("Center", question.GetCenter());
                 writer.WriteAttributeString("Image", question.GetImageName());
                 writer.WriteEndElement();
-                num++;
-                nn++;
+                questionNumber++;
 
             }
 
@@ -549,8 +548,8 @@ public class QuestionManager : Singleton<QuestionManager>
     {
         string questionText = "";
         List<string> answerList = new List<string>(6);
-        string miniQuestion = "";
-        string longQuestion = "";
+        string shortExplanation = "";
+        string longExplanation = "";
         string author = "";
         string center = "";
         string image = "";
@@ -605,13 +604,13 @@ public class QuestionManager : Singleton<QuestionManager>
                                     {
                                         string explanation = subtree.ReadString();
                                         explanation = cleanString(explanation);
-                                        miniQuestion = explanation;
+                                        shortExplanation = explanation;
                                     }
                                     else if (subtree.Name == "explicacionLarga")
                                     {
                                         string explanation = subtree.ReadString();
                                         explanation = cleanString(explanation);
-                                        longQuestion = explanation;
+                                        longExplanation = explanation;
                                     }
                                 }
                             }
@@ -720,25 +719,25 @@ public class QuestionManager : Singleton<QuestionManager>
                         {
                             // Concatenation with " " never yields null, so author is at least a
                             // single space and the null branch never runs.
-                            string a = reader.GetAttribute("nombre") + " " + reader.GetAttribute("apellidos");
-                            if (a!=null)
-                                author = a;
+                            string fullName = reader.GetAttribute("nombre") + " " + reader.GetAttribute("apellidos");
+                            if (fullName!=null)
+                                author = fullName;
                             else
                                 author = "";
                         }
                         if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == "centro"))
                         {
-                            string a = reader.ReadString();
-                            if (a != null)
-                                center = a;
+                            string centerName = reader.ReadString();
+                            if (centerName != null)
+                                center = centerName;
                             else
                                 center = "";
                         }
                         if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == "imagen"))
                         {
-                            string a = reader.ReadString();
-                            if (a != null)
-                                image = a;
+                            string imageName = reader.ReadString();
+                            if (imageName != null)
+                                image = imageName;
                             else
                                 image = "";
                         }
@@ -754,11 +753,11 @@ public class QuestionManager : Singleton<QuestionManager>
                             {
                                 if ((author != "") || (center != ""))
                                 {
-                                    this.mQuestions.Add(new Question(questionText, answerList, miniQuestion, longQuestion, author, center, image, difficulty, subject));
+                                    this.mQuestions.Add(new Question(questionText, answerList, shortExplanation, longExplanation, author, center, image, difficulty, subject));
                                     answerList.Clear();
                                     questionText = "";
-                                    miniQuestion = "";
-                                    longQuestion = "";
+                                    shortExplanation = "";
+                                    longExplanation = "";
                                     author = "";
                                     center = "";
                                     image = "";
@@ -768,14 +767,14 @@ public class QuestionManager : Singleton<QuestionManager>
                                 }
                             }
                             Debug.LogError("Wrong Question??\nQ: " + questionText
-                                + "\nA: " + answerList + "\nShort:   " + miniQuestion
-                                + "\nLong:    " + longQuestion + "\nAuthor:  " + author
+                                + "\nA: " + answerList + "\nShort:   " + shortExplanation
+                                + "\nLong:    " + longExplanation + "\nAuthor:  " + author
                                 + "\nCenter:  " + center + "\nImage:   " + image
                                 + "\nDiffLvl: " + difficulty + "\nSubject: " + subject);
                             answerList.Clear();
                             questionText = "";
-                            miniQuestion = "";
-                            longQuestion = "";
+                            shortExplanation = "";
+                            longExplanation = "";
                             author = "";
                             center = "";
                             image = "";
@@ -889,37 +888,37 @@ public class QuestionManager : Singleton<QuestionManager>
             // Splitting on the tag pairs leaves text outside the tags at even positions and inside
             // at odd positions. Empty parts are kept for that: "<sub>2</sub>O" becomes
             // ["","2","O"].
-            string[] originalString = source.Split(separators, StringSplitOptions.None);
-            for(int i = 0; i < originalString.Length; i++)
+            string[] stringParts = source.Split(separators, StringSplitOptions.None);
+            for(int i = 0; i < stringParts.Length; i++)
             {
                 if (i % 2 == 1)
                 {
-                    originalString[i] = SubindexString(originalString[i]);
+                    stringParts[i] = SubindexString(stringParts[i]);
                 }
             }
             // Rejoins the parts without the tags.
             source = "";
-            for(int i = 0; i < originalString.Length; i++)
+            for(int i = 0; i < stringParts.Length; i++)
             {
-                source += originalString[i];
+                source += stringParts[i];
             }
         }
         if(source.Contains("<sup>"))
         {
             string[] separators = new string[] {"<sup>", "</sup>"};
-            string[] originalString = source.Split(separators, StringSplitOptions.None);
-            for(int i = 0; i < originalString.Length; i++)
+            string[] stringParts = source.Split(separators, StringSplitOptions.None);
+            for(int i = 0; i < stringParts.Length; i++)
             {
                 if (i % 2 == 1)
                 {
-                    originalString[i] = SuperindexString(originalString[i]);
+                    stringParts[i] = SuperindexString(stringParts[i]);
                 }
             }
 
             source = "";
-            for(int i = 0; i < originalString.Length; i++)
+            for(int i = 0; i < stringParts.Length; i++)
             {
-                source += originalString[i];
+                source += stringParts[i];
             }
         }
         return source;
