@@ -10,9 +10,9 @@ public class QuestionManager : Singleton<QuestionManager>
 
     private List<Question> mQuestions;
 
-    private string crcCode;
+    private string mCheckCode;
 
-    private string xmlcrcCode;
+    private string mFileCheckCode;
 
     private List<int> mQuestionIndexes;
     private List<List<int> > mQuestionIndexesForDifficultyLevels;
@@ -167,7 +167,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 this.LoadQuestionFromFile("Questions.xml", language); //Use the original XML
                 WriteQuestionsXMLFromArrayForEditor(this.mQuestions, language); // Write new one
                 Debug.Log(mQuestions.Count + " questions created from original XML file");
-                Debug.Log("------------------------------------------ CODE WAS CREATED: " + crcCode);
+                Debug.Log("------------------------------------------ CODE WAS CREATED: " + mCheckCode);
             }
             else
             {
@@ -196,7 +196,7 @@ public class QuestionManager : Singleton<QuestionManager>
         try
         {
             mQuestions.Clear();
-            crcCode = "";
+            mCheckCode = "";
 
             XmlReaderSettings settings = new XmlReaderSettings();
             using (XmlReader reader = XmlReader.Create(new StringReader(xmlData.text), settings))
@@ -218,7 +218,7 @@ public class QuestionManager : Singleton<QuestionManager>
                             // wording, char index 3 is appended. An empty wording throws
                             // DivideByZeroException here, which the outer catch logs, ending the
                             // load.
-                            addToCRC(questionText[questionNumber % questionText.Length]); 
+                            AddToCheckCode(questionText[questionNumber % questionText.Length]); 
 
 
                             for (int i = 0; i < 4; i++)
@@ -232,7 +232,7 @@ public class QuestionManager : Singleton<QuestionManager>
                                 // of the file.
                                 answerList.Add(reader.GetAttribute("Answer" + i));
 
-                                addToCRC(answerList[i][answerOffset % answerList[i].Length]);
+                                AddToCheckCode(answerList[i][answerOffset % answerList[i].Length]);
                             }
 
                             shortExplanation = reader.GetAttribute("ShortExplanation");
@@ -260,17 +260,17 @@ public class QuestionManager : Singleton<QuestionManager>
                             Debug.Log("WE HAVE CRC");
                             // ReadString moves the reader past the element's text, so the
                             // following Read continues after the Random node.
-                            xmlcrcCode = reader.ReadString();
-                            Debug.Log("FILE CRC CODE ---------------- " + xmlcrcCode);
+                            mFileCheckCode = reader.ReadString();
+                            Debug.Log("FILE CRC CODE ---------------- " + mFileCheckCode);
 
                         }
                     }
 
-                    Debug.Log("READER GENERATED CRC CODE ---------------- " + crcCode);
+                    Debug.Log("READER GENERATED CRC CODE ---------------- " + mCheckCode);
 
                     // The code rebuilt from the content is compared with the text stored in the
                     // Random element; a mismatch is only logged and the loaded questions are kept.
-                    if (crcCode == xmlcrcCode)
+                    if (mCheckCode == mFileCheckCode)
                     {
                         Debug.Log("CODES ARE EQUAL");
 
@@ -278,8 +278,8 @@ public class QuestionManager : Singleton<QuestionManager>
                     else
                     {
                         Debug.Log("ERROR, REWRITE FILE");
-                        Debug.LogFormat("{0}", crcCode);
-                        Debug.LogFormat("{0}", xmlcrcCode);
+                        Debug.LogFormat("{0}", mCheckCode);
+                        Debug.LogFormat("{0}", mFileCheckCode);
 
                     }
                 }
@@ -309,7 +309,7 @@ public class QuestionManager : Singleton<QuestionManager>
         try
         {
             mQuestions.Clear();
-            crcCode = "";
+            mCheckCode = "";
 
             XmlReaderSettings settings = new XmlReaderSettings();
             using(XmlReader reader = XmlReader.Create(Path.Combine(Application.persistentDataPath, path), settings))
@@ -327,7 +327,7 @@ public class QuestionManager : Singleton<QuestionManager>
                             // Same check code sampling as the editor loader: wording char at
                             // questionNumber % length, answer i at (questionNumber + i + 1) % length.
                             // Keep all four readers and writers in step.
-                            addToCRC(questionText[questionNumber % questionText.Length]); 
+                            AddToCheckCode(questionText[questionNumber % questionText.Length]); 
 
 
                             for (int i = 0; i < 4; i++)
@@ -335,7 +335,7 @@ public class QuestionManager : Singleton<QuestionManager>
                                 int answerOffset = questionNumber + (i + 1);
                                 answerList.Add(reader.GetAttribute("Answer"+i));
 
-                                addToCRC(answerList[i][answerOffset % answerList[i].Length]);
+                                AddToCheckCode(answerList[i][answerOffset % answerList[i].Length]);
                             }
 
                             
@@ -360,18 +360,18 @@ public class QuestionManager : Singleton<QuestionManager>
                         else if(reader.Name == "Random")
                         {
                             Debug.Log("WE HAVE CRC");
-                            xmlcrcCode = reader.ReadString();
-                            Debug.Log("FILE CRC CODE ---------------- " + xmlcrcCode);
+                            mFileCheckCode = reader.ReadString();
+                            Debug.Log("FILE CRC CODE ---------------- " + mFileCheckCode);
 
                         }
                     }
 
                     // An empty code means no question was read, so the comparison is skipped.
-                    if (crcCode!="")
+                    if (mCheckCode!="")
                     {
-                    Debug.Log("READER GENERATED CRC CODE ---------------- " + crcCode);
+                    Debug.Log("READER GENERATED CRC CODE ---------------- " + mCheckCode);
 
-                        if (crcCode == xmlcrcCode)
+                        if (mCheckCode == mFileCheckCode)
                         {
                         Debug.Log("CODES ARE EQUAL");
 
@@ -394,7 +394,7 @@ public class QuestionManager : Singleton<QuestionManager>
             this.LoadQuestionFromFile("Questions.xml", lang); //Use the original
             WriteQuestionsXMLFromArray(this.mQuestions, lang); // Write a clean one
             Debug.Log("------------------------------------------ CODE WAS CREATED");
-            Debug.Log("------------------------------------------ CODE " + crcCode);
+            Debug.Log("------------------------------------------ CODE " + mCheckCode);
         }
     }
 
@@ -411,7 +411,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 break;
         }
         // The code is rebuilt while writing, so it must start empty before the first question.
-        crcCode = "";
+        mCheckCode = "";
 
         XmlWriterSettings settings = new XmlWriterSettings();
         settings.Indent = true;
@@ -439,7 +439,7 @@ public class QuestionManager : Singleton<QuestionManager>
                     string wording = question.GetQuestion();
                     // Sampling must match the loaders: wording char at questionNumber % length, then
                     // answer i at (questionNumber + i + 1) % length, questionNumber starting at 1.
-                    addToCRC(wording[questionNumber % wording.Length]);
+                    AddToCheckCode(wording[questionNumber % wording.Length]);
                     List<string> answers = question.GetAnswers();
                     for (int i = 0; i < answers.Count; i++)
                     {
@@ -447,7 +447,7 @@ public class QuestionManager : Singleton<QuestionManager>
 
                         string answer = answers[i];
                         int answerOffset = questionNumber + (i + 1);
-                        addToCRC(answer[answerOffset % answer.Length]);
+                        AddToCheckCode(answer[answerOffset % answer.Length]);
                     }
 
                     writer.WriteAttributeString("ShortExplanation", question.GetShortExplanation());
@@ -466,7 +466,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 // The Random element goes after all questions and holds the check code built from
                 // them, so it is only complete once the loop finishes.
                 writer.WriteStartElement("Random");
-                writer.WriteString(crcCode);
+                writer.WriteString(mCheckCode);
                 writer.WriteEndElement();
 
                 writer.WriteEndElement();
@@ -491,7 +491,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 path = "XML/QuestionsEs.xml";
                 break;
         }
-        crcCode = "";
+        mCheckCode = "";
 
         // The persistent XML folder may not exist on first run, and XmlWriter.Create would fail on
         // the missing directory.
@@ -512,7 +512,7 @@ public class QuestionManager : Singleton<QuestionManager>
                 writer.WriteAttributeString("Wording", question.GetQuestion());
 
                 string wording = question.GetQuestion();
-                addToCRC(wording[questionNumber % wording.Length]);
+                AddToCheckCode(wording[questionNumber % wording.Length]);
                 List<string> answers = question.GetAnswers();
                 for (int i = 0; i < answers.Count; i++)
                 {
@@ -520,7 +520,7 @@ public class QuestionManager : Singleton<QuestionManager>
 
                     string answer = answers[i];
                     int answerOffset = questionNumber + (i + 1);
-                    addToCRC(answer[answerOffset % answer.Length]);
+                    AddToCheckCode(answer[answerOffset % answer.Length]);
                 }
 
                 writer.WriteAttributeString("ShortExplanation", question.GetShortExplanation());
@@ -536,7 +536,7 @@ public class QuestionManager : Singleton<QuestionManager>
             }
 
             writer.WriteStartElement("Random");
-            writer.WriteString(crcCode);
+            writer.WriteString(mCheckCode);
             writer.WriteEndElement();
 
             writer.WriteEndElement();
@@ -1051,8 +1051,8 @@ public class QuestionManager : Singleton<QuestionManager>
     /// Builds the check code by concatenating one sampled character per wording and answer, so its
     /// length equals five per four-answer question.
     /// </summary>
-    private void addToCRC(char character)
+    private void AddToCheckCode(char character)
     {
-        crcCode += character.ToString();
+        mCheckCode += character.ToString();
     }
 }
