@@ -24,24 +24,24 @@ public class QuestionManager : Singleton<QuestionManager>
         this.mQuestions = new List<Question>(MAXIMUM_QUESTION_NUMBER);
         this.mQuestionIndexes = new List<int>(MAXIMUM_QUESTION_NUMBER);
 
-        this.mQuestionIndexesForDifficultyLevels = new List<List<int> >(5);
+        this.mQuestionIndexesForDifficultyLevels = new List<List<int> >((int)Question.DifficultyLevel.DIFFICULTY_LEVELS);
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < (int)Question.DifficultyLevel.DIFFICULTY_LEVELS; i++)
         {
             this.mQuestionIndexesForDifficultyLevels.Add(new List<int>(MAXIMUM_QUESTION_NUMBER));
         }
 
-        this.mQuestionIndexesForSubjects = new List<List<int> >(21);
-        for (int i = 0; i < 21; i++)
+        this.mQuestionIndexesForSubjects = new List<List<int> >((int)Question.Subject.SUBJECTS);
+        for (int i = 0; i < (int)Question.Subject.SUBJECTS; i++)
         {
             this.mQuestionIndexesForSubjects.Add(new List<int>(MAXIMUM_QUESTION_NUMBER));
         }
 
-        this.mQuestionIndexesForSubjectsAndDifficulties = new List<List<List<int> > >(5);
-        for (int i = 0; i < 5; i++)
+        this.mQuestionIndexesForSubjectsAndDifficulties = new List<List<List<int> > >((int)Question.DifficultyLevel.DIFFICULTY_LEVELS);
+        for (int i = 0; i < (int)Question.DifficultyLevel.DIFFICULTY_LEVELS; i++)
         {
-            this.mQuestionIndexesForSubjectsAndDifficulties.Add(new List<List<int> >(21));
-            for (int j = 0; j < 21; j++)
+            this.mQuestionIndexesForSubjectsAndDifficulties.Add(new List<List<int> >((int)Question.Subject.SUBJECTS));
+            for (int j = 0; j < (int)Question.Subject.SUBJECTS; j++)
             {
                 this.mQuestionIndexesForSubjectsAndDifficulties[i].Add(new List<int>(MAXIMUM_QUESTION_NUMBER));
             }
