@@ -15,9 +15,9 @@ public class MenuTestControl : MonoBehaviour {
     public const int NUMBER_OF_ACCESS_BLOCKED_TESTS = 8;
     public const int NUMBER_OF_ACCESS_BLOCKED_MANUAL_TESTS = 5;
 
-    public const string ACESS_CODE_1 = "44441111";
-    public const string ACESS_CODE_2 = "22211133";
-    public const string ACESS_CODE_3 = "33344222";
+    public const string ACCESS_CODE_1 = "44441111";
+    public const string ACCESS_CODE_2 = "22211133";
+    public const string ACCESS_CODE_3 = "33344222";
 
     public const string ACCESS_CODE_KID_1 = "11112222";
     public const string ACCESS_CODE_KID_2 = "22221111";
@@ -119,16 +119,16 @@ public class MenuTestControl : MonoBehaviour {
         }
         bool isCodeFound = false;
         int testIndexTarget = -1;
-        if (mSecretCodeBuffer == ACESS_CODE_1) {
+        if (mSecretCodeBuffer == ACCESS_CODE_1) {
             isCodeFound = true;
             // Each code maps to one of the last 8 tests, in order 0..7 from Count - 8; the
             // collection must hold at least 8 tests and mOptionList must line up with it, or the
             // index is out of range.
             testIndexTarget = mTestQuizLevels.Count - 8 + 0;
-        } else if (mSecretCodeBuffer == ACESS_CODE_2) {
+        } else if (mSecretCodeBuffer == ACCESS_CODE_2) {
             isCodeFound = true;
             testIndexTarget = mTestQuizLevels.Count - 8 + 1;
-        } else if (mSecretCodeBuffer == ACESS_CODE_3) {
+        } else if (mSecretCodeBuffer == ACCESS_CODE_3) {
             isCodeFound = true;
             testIndexTarget = mTestQuizLevels.Count - 8 + 2;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_1) {

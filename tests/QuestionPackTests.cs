@@ -222,7 +222,7 @@ public class QuestionPackTests
         dropdown.value = tests.Count - 1;
         string[] codes =
         {
-            MenuTestControl.ACESS_CODE_1, MenuTestControl.ACESS_CODE_2, MenuTestControl.ACESS_CODE_3,
+            MenuTestControl.ACCESS_CODE_1, MenuTestControl.ACCESS_CODE_2, MenuTestControl.ACCESS_CODE_3,
             MenuTestControl.ACCESS_CODE_KID_1, MenuTestControl.ACCESS_CODE_KID_2, MenuTestControl.ACCESS_CODE_KID_3,
             MenuTestControl.ACCESS_CODE_KID_4, MenuTestControl.ACCESS_CODE_KID_5
         };
@@ -250,7 +250,7 @@ public class QuestionPackTests
         GameObject.Find("ButtonOK").GetComponent<ButtonControl>().mSceneNameLoadedOnClick = "SceneGameQuiz";
         dropdown.value = testIndex;
 
-        TypeCode(MenuTestControl.ACESS_CODE_1);
+        TypeCode(MenuTestControl.ACCESS_CODE_1);
         TestWorld.RunFrames(1);
 
         Assert.Equal("SceneGameQuiz", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
