@@ -1946,7 +1946,7 @@ public class GameQuizControl : MonoBehaviour
                     {
                         int localRank = ScoreManager.GetInstance().GetLocalRank();
                         int codeIndex = localRank - 2;
-                        string[] codes = { "44441111", "22211133", "33344222" };
+                        string[] codes = { MenuTestControl.ACCESS_CODE_1, MenuTestControl.ACCESS_CODE_2, MenuTestControl.ACCESS_CODE_3 };
                         mTextReviewSecretCode.text = TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_QUIZ_SECRET_CODE) + "\n« " + codes[codeIndex % 3] + " »";
                     }
                     else
