@@ -121,31 +121,31 @@ public class MenuTestControl : MonoBehaviour {
         int testIndexTarget = -1;
         if (mSecretCodeBuffer == ACCESS_CODE_1) {
             isCodeFound = true;
-            // Each code maps to one of the last 8 tests, in order 0..7 from Count - 8; the
-            // collection must hold at least 8 tests and mOptionList must line up with it, or the
-            // index is out of range.
-            testIndexTarget = mTestQuizLevels.Count - 8 + 0;
+            // Each code maps to one of the last NUMBER_OF_ACCESS_BLOCKED_TESTS tests, in order; the
+            // collection must hold at least that many tests and mOptionList must line up with it,
+            // or the index is out of range.
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 0;
         } else if (mSecretCodeBuffer == ACCESS_CODE_2) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 1;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 1;
         } else if (mSecretCodeBuffer == ACCESS_CODE_3) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 2;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 2;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_1) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 3;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 3;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_2) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 4;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 4;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_3) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 5;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 5;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_4) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 6;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 6;
         } else if (mSecretCodeBuffer == ACCESS_CODE_KID_5) {
             isCodeFound = true;
-            testIndexTarget = mTestQuizLevels.Count - 8 + 7;
+            testIndexTarget = mTestQuizLevels.Count - NUMBER_OF_ACCESS_BLOCKED_TESTS + 7;
         }
         if (isCodeFound) {
             // Cleared so the same code is not matched again on the next frame.
