@@ -41,8 +41,6 @@ public class MenuTestControl : MonoBehaviour {
 
     void Start() {
         mDropdownTestSelectionSelectedIndex = 0;
-        mTestQuizLevels = new List<QuestionGroupManager.QuizLevel> ();
-        mTestQuizLevels.Clear ();
         mTestQuizLevels = QuestionGroupManager.GetInstance ().GetTestCollection ();
         mOptionList = new List<string> ();
         mOptionList.Clear ();
@@ -64,7 +62,7 @@ public class MenuTestControl : MonoBehaviour {
                             // the top, so index 0 gives 1 and the last row gives 0. Row 0 is the
                             // template, so the last index is childCount - 2; the childCount > 2
                             // guard keeps the divisor non-zero.
-                            dropdownList.GetComponentInChildren<Scrollbar> ().value = (float)(content.transform.childCount - 2 - mDropdownTestSelectionSelectedIndex) / (float)(content.transform.childCount - 2);
+                            dropdownList.GetComponentInChildren<Scrollbar> ().value = (float)(content.transform.childCount - 2 - mDropdownTestSelectionSelectedIndex) / (content.transform.childCount - 2);
                         }
                         // Row 0 of the list content is skipped, so row i maps to option i - 1;
                         // locked tests are shown in red.
@@ -87,30 +85,25 @@ public class MenuTestControl : MonoBehaviour {
     /// whatever was pressed before it.
     /// </summary>
     private void UpdateSecretCode() {
-        bool state = false;
         if (mButtonCode0.GetComponent<ButtonControl>().IsClickFlagOn ()) {
             mButtonCode0.GetComponent<ButtonControl>().ResetClickFlag ();
             mButtonCode0.interactable = true;
             mSecretCodeBuffer = mSecretCodeBuffer + "1";
-            state = true;
         }
         if (mButtonCode1.GetComponent<ButtonControl>().IsClickFlagOn ()) {
             mButtonCode1.GetComponent<ButtonControl>().ResetClickFlag ();
             mButtonCode1.interactable = true;
             mSecretCodeBuffer = mSecretCodeBuffer + "2";
-            state = true;
         }
         if (mButtonCode2.GetComponent<ButtonControl>().IsClickFlagOn ()) {
             mButtonCode2.GetComponent<ButtonControl>().ResetClickFlag ();
             mButtonCode2.interactable = true;
             mSecretCodeBuffer = mSecretCodeBuffer + "3";
-            state = true;
         }
         if (mButtonCode3.GetComponent<ButtonControl>().IsClickFlagOn ()) {
             mButtonCode3.GetComponent<ButtonControl>().ResetClickFlag ();
             mButtonCode3.interactable = true;
             mSecretCodeBuffer = mSecretCodeBuffer + "4";
-            state = true;
         }
         // Sliding window: a ninth press drops the oldest digit, e.g. "144441111" becomes
         // "44441111".
@@ -175,8 +168,7 @@ public class MenuTestControl : MonoBehaviour {
             mButtonOK.enabled = isSelectionAllowed;
             mButtonOK.gameObject.SetActive (isSelectionAllowed);
             mTextWarning.text = isSelectionAllowed == true ? string.Empty : TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_MENU_TEST_CODE_NEEDED);
-            string s = string.Empty;
-            mTextScore.text = s;
+            mTextScore.text = string.Empty;
             GameObject secretCode = GameObject.Find("TextSecretCode");
             if (secretCode != null) {
                 secretCode.GetComponent<Text>().text = TextManager.GetInstance().GetText(isSelectionAllowed ? TextManager.TextID.TEXT_ID_MENU_TEST_OR_SECRET_CODE : TextManager.TextID.TEXT_ID_MENU_TEST_SECRET_CODE);
