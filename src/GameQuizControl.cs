@@ -378,9 +378,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUILaunch.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[0].blocksRaycasts = false;
-            mCanvasGroups[0].interactable = false;
-            mCanvasGroups[0].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_LAUNCH].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_LAUNCH].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_LAUNCH].alpha = 0.0f;
         }
 
         GameObject goTextLaunchTitle = GameObject.Find("TextLaunchTitle");
@@ -451,9 +451,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUITurn.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[1].blocksRaycasts = false;
-            mCanvasGroups[1].interactable = false;
-            mCanvasGroups[1].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_TURN].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_TURN].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_TURN].alpha = 0.0f;
         }
 
         GameObject goTextTurnTitle = GameObject.Find("TextTurnTitle");
@@ -490,9 +490,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIQuestion.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[2].blocksRaycasts = false;
-            mCanvasGroups[2].interactable = false;
-            mCanvasGroups[2].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_QUESTION].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_QUESTION].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_QUESTION].alpha = 0.0f;
         }
         
         GameObject goImageTimer = GameObject.Find("ImageTimer");
@@ -601,9 +601,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIResponse.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[3].blocksRaycasts = false;
-            mCanvasGroups[3].interactable = false;
-            mCanvasGroups[3].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RESPONSE].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RESPONSE].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RESPONSE].alpha = 0.0f;
         }
 
         GameObject goTextResponseScore = GameObject.Find("TextResponseScore");
@@ -688,9 +688,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIDetails.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[4].blocksRaycasts = false;
-            mCanvasGroups[4].interactable = false;
-            mCanvasGroups[4].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_DETAILS].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_DETAILS].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_DETAILS].alpha = 0.0f;
         }
 
         GameObject goTextDetailsScore = GameObject.Find("TextDetailsScore");
@@ -766,9 +766,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIReview.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[5].blocksRaycasts = false;
-            mCanvasGroups[5].interactable = false;
-            mCanvasGroups[5].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_REVIEW].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_REVIEW].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_REVIEW].alpha = 0.0f;
         }
 
         GameObject goTextReviewTitle = GameObject.Find("TextReviewTitle");
@@ -867,9 +867,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIRanking.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[6].blocksRaycasts = false;
-            mCanvasGroups[6].interactable = false;
-            mCanvasGroups[6].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RANKING].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RANKING].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_RANKING].alpha = 0.0f;
         }
         
         GameObject goTextRankingTitle = GameObject.Find("TextRankingTitle");
@@ -912,9 +912,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIWinner.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[7].blocksRaycasts = false;
-            mCanvasGroups[7].interactable = false;
-            mCanvasGroups[7].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_WINNER].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_WINNER].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_WINNER].alpha = 0.0f;
         }
 
         GameObject goTextWinnerTitle = GameObject.Find("TextWinnerTitle");
@@ -958,9 +958,9 @@ public class GameQuizControl : MonoBehaviour
         {
             mCanvasGroups.Add(goPanelGUIExit.GetComponent<CanvasGroup>());
             mCanvasInactiveOpacity.Add(0.0f);
-            mCanvasGroups[8].blocksRaycasts = false;
-            mCanvasGroups[8].interactable = false;
-            mCanvasGroups[8].alpha = 0.0f;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_EXIT].blocksRaycasts = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_EXIT].interactable = false;
+            mCanvasGroups[(int)QuizStatus.QUIZ_STATUS_EXIT].alpha = 0.0f;
         }
 
         GameObject goTextExitTitle = GameObject.Find("TextExitTitle");
