@@ -504,17 +504,17 @@ public class GameQuizControl : MonoBehaviour
             mImageTimerControl.SetLabelPrefix("+");
             // Trailing spaces pad the label on screen.
             mImageTimerControl.SetLabelSuffix("   "); // spaces for text formatting
-            mImageTimerControl.SetLabel99p5AndGreater(200.ToString());
-			mImageTimerControl.SetLabel90AndGreater(200.ToString());
-            mImageTimerControl.SetLabel80AndGreater(188.ToString());
-            mImageTimerControl.SetLabel70AndGreater(176.ToString());
-            mImageTimerControl.SetLabel60AndGreater(164.ToString());
-            mImageTimerControl.SetLabel50AndGreater(152.ToString());
-            mImageTimerControl.SetLabel40AndGreater(140.ToString());
-            mImageTimerControl.SetLabel30AndGreater(130.ToString());
-            mImageTimerControl.SetLabel20AndGreater(120.ToString());
-            mImageTimerControl.SetLabel10AndGreater(110.ToString());
-            mImageTimerControl.SetLabelLessThan10(100.ToString());
+            mImageTimerControl.SetLabel99p5AndGreater(ScoreManager.DEFAULT_HIT_SCORE.ToString());
+            mImageTimerControl.SetLabel90AndGreater(ScoreManager.DEFAULT_HIT_SCORE_9p95_10.ToString());
+            mImageTimerControl.SetLabel80AndGreater(ScoreManager.DEFAULT_HIT_SCORE_9_10.ToString());
+            mImageTimerControl.SetLabel70AndGreater(ScoreManager.DEFAULT_HIT_SCORE_8_10.ToString());
+            mImageTimerControl.SetLabel60AndGreater(ScoreManager.DEFAULT_HIT_SCORE_7_10.ToString());
+            mImageTimerControl.SetLabel50AndGreater(ScoreManager.DEFAULT_HIT_SCORE_6_10.ToString());
+            mImageTimerControl.SetLabel40AndGreater(ScoreManager.DEFAULT_HIT_SCORE_5_10.ToString());
+            mImageTimerControl.SetLabel30AndGreater(ScoreManager.DEFAULT_HIT_SCORE_4_10.ToString());
+            mImageTimerControl.SetLabel20AndGreater(ScoreManager.DEFAULT_HIT_SCORE_3_10.ToString());
+            mImageTimerControl.SetLabel10AndGreater(ScoreManager.DEFAULT_HIT_SCORE_2_10.ToString());
+            mImageTimerControl.SetLabelLessThan10(ScoreManager.DEFAULT_HIT_SCORE_1_10.ToString());
         }
 
         GameObject goImageHit = GameObject.Find("ImageHit");
