@@ -1572,11 +1572,6 @@ public class GameQuizControl : MonoBehaviour
             // plays first.
             PlayerManager.GetInstance().AdvancePlayer();
         }
-        else if (mTargetQuizStatus == QuizStatus.QUIZ_STATUS_RESPONSE && mCurrentQuizStatus == QuizStatus.QUIZ_STATUS_QUESTION)
-        {
-            int numberOfQuestionsLeft = QuestionGroupManager.GetInstance().GetNumberOfQuestionsLeftBesidesOfCurrent();
-            int numberOfQuestionsLeftToEachPlayer = (numberOfQuestionsLeft / mNumberOfPlayers);
-        }
 
         // The details text goes back to the tall placeholder unless details is being entered from
         // another panel.
@@ -2007,8 +2002,6 @@ public class GameQuizControl : MonoBehaviour
 
                 if (mButtonRankingOK != null)
                 {
-                    int numberOfQuestionsLeft = QuestionGroupManager.GetInstance().GetNumberOfQuestionsLeftBesidesOfCurrent();
-                    int numberOfQuestionsLeftToEachPlayer = (numberOfQuestionsLeft / mNumberOfPlayers);
                     bool isRankingOKbuttonAllowed = true;
                     mButtonRankingOK.interactable = isRankingOKbuttonAllowed;
                     mButtonRankingOK.enabled = isRankingOKbuttonAllowed;
