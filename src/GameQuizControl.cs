@@ -331,9 +331,9 @@ public class GameQuizControl : MonoBehaviour
         // A test index of -1 means no test is selected, which makes this a normal game.
         mIsTestGame = QuestionGroupManager.GetInstance().GetCurrentTestIndex() > -1;
 
-        // The rank is clamped to 0..5 so the cast always gives a valid quiz level. For example,
-        // rank 7 gives level 5.
-        int levelIndex = Mathf.Clamp(ScoreManager.GetInstance().GetLocalRank(), 0, 5);
+        // The rank is clamped to BRONZE..KID (0..5) so the cast always gives a valid quiz level.
+        // For example, rank 7 gives level 5.
+        int levelIndex = Mathf.Clamp(ScoreManager.GetInstance().GetLocalRank(), (int)QuestionGroupManager.QuizLevel.BRONZE, (int)QuestionGroupManager.QuizLevel.KID);
         mQuizLevelForNormalMode = (QuestionGroupManager.QuizLevel)levelIndex;
 
         // Players are rebuilt on every scene start, so scores from an earlier game do not carry
