@@ -394,11 +394,11 @@ public class ConfigurationManager : Singleton<ConfigurationManager>
 
         switch (volumeID)
         {
-            case 0: //  VOLUME_ID_EFFECTS
+            case (int)SoundManager.VolumeID.VOLUME_ID_EFFECTS:
                 retVolume = effectsVolume;
                 break;
 
-            case 1: //  VOLUME_ID_MUSIC
+            case (int)SoundManager.VolumeID.VOLUME_ID_MUSIC:
                 retVolume = musicVolume;
                 break;
 
