@@ -90,12 +90,12 @@ public class MenuOptionsControl : MonoBehaviour
 			}
 
 			List<string> languagesString = new List<string>();
-			// Language names come from two consecutive TextIDs starting at 2. The dropdown index
-			// is cast directly to ConfigurationManager.LanguageID, so option order must match that
-			// enum.
-			for (int i = 0; i < 2; i++)
+			// Language names come from consecutive TextIDs starting at TEXT_ID_LANGUAGE_EN, one per
+			// language. The dropdown index is cast directly to ConfigurationManager.LanguageID, so
+			// option order must match that enum.
+			for (int i = 0; i < (int)ConfigurationManager.LanguageID.LANGUAGE_IDS; i++)
 			{
-				languagesString.Add(Singleton<TextManager>.GetInstance().GetText((TextManager.TextID)(2 + i)));
+				languagesString.Add(Singleton<TextManager>.GetInstance().GetText((TextManager.TextID)((int)TextManager.TextID.TEXT_ID_LANGUAGE_EN + i)));
 			}
 
 			if (isOnlyTextChanged)
