@@ -153,7 +153,7 @@ public class NetClientManager : Singleton<NetClientManager> {
     private void OnSignInSuccess(LoginResult result) {
         mRequestsPending[(int)RequestType.REQUEST_TYPE_REQUEST_SIGN_IN] = RequestStatus.REQUEST_STATUS_SUCCESS;
         Singleton<PlayerManager>.GetInstance().SetCurrentRegion(PlayfabManager.
-            GetCurrentLogingRegionType());
+            GetCurrentLoginRegionType());
     }
 
     private void OnSignInFailed(PlayFab.PlayFabError error) {

@@ -102,7 +102,7 @@ public static class PlayfabManager {
             (result) => { }, (error) => { });
     }
 
-    public static ScoreManager.RegionType GetCurrentLogingRegionType() {
+    public static ScoreManager.RegionType GetCurrentLoginRegionType() {
         ScoreManager.RegionType regionType = ScoreManager.RegionType.REGION_TYPE_NONE;
         switch(mLoginContinentCode) {
             case "EU":
