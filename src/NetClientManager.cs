@@ -100,7 +100,7 @@ public class NetClientManager : Singleton<NetClientManager> {
                     if(IsLoggedIn()) {
                         PlayfabManager.RetrieveLeaderboard(optionalText,
                             OnGetLeaderboardSuccess, OnGetLeaderboardFailed,
-                            10);
+                            ScoreManager.MAXIMUM_SCORE_ENTRY_NUMBER);
                     }
                     else {
                         mRequestsPending[(int)requestType] = RequestStatus.REQUEST_STATUS_FAIL;
@@ -178,7 +178,7 @@ public class NetClientManager : Singleton<NetClientManager> {
                 leaderboard[i].StatValue == 0)) {
                 Singleton<ScoreManager>.GetInstance().TryToAddEntryAndGetIndex(
                     leaderboard[i].DisplayName, leaderboard[i].StatValue,
-                    leaderboard[i].Position, false, 10);
+                    leaderboard[i].Position, false, ScoreManager.MAXIMUM_SCORE_ENTRY_NUMBER);
             }
         }
         // If PART_2 is still not IDLE from an earlier run, this call is ignored and
@@ -206,7 +206,7 @@ public class NetClientManager : Singleton<NetClientManager> {
                 leaderboardName == "high_score"))) {
                 Singleton<ScoreManager>.GetInstance().TryToAddEntryAndGetIndex(
                     leaderboard[i].DisplayName, leaderboard[i].StatValue,
-                    leaderboard[i].Position, true, 10);
+                    leaderboard[i].Position, true, ScoreManager.MAXIMUM_SCORE_ENTRY_NUMBER);
             }
         }
     }
@@ -231,7 +231,7 @@ public class NetClientManager : Singleton<NetClientManager> {
     public void RetrieveLeaderBoardForTournament(string boardName) {
         // Runs outside the status table: nothing is marked WAITING, so a failure is only logged.
         PlayfabManager.RetrieveLeaderboard(boardName, OnGetLeaderboardForTournamentSuccess,
-            OnGetLeaderboardForTournamentFailed, 10);
+            OnGetLeaderboardForTournamentFailed, ScoreManager.MAXIMUM_SCORE_ENTRY_NUMBER);
     }
 
     private void OnGetLeaderboardForTournamentSuccess() {
