@@ -88,8 +88,7 @@ public class ButtonControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 				// save.
 				if ((activeScene.name == "SceneMenuOptions") && (mSceneNameLoadedOnClick != "SceneMenuOptions"))
 				{
-					ConfigurationManager configurationManager = Singleton<ConfigurationManager>.GetInstance();
-					configurationManager.SaveConfiguration();
+					Singleton<ConfigurationManager>.GetInstance().SaveConfiguration();
 				}
 				if (mSceneNameLoadedOnClick == SCENE_NAME_QUIT || (mSceneNameLoadedOnClick == SCENE_NAME_PREVIOUS && mPreviousSceneName == SCENE_NAME_QUIT))
 				{

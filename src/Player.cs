@@ -25,9 +25,7 @@ public class Player
 	{
 		if (isHit)
 		{
-			int prize = 0;
-			
-			prize = Singleton<ScoreManager>.GetInstance().GetCurrentScorePrize();
+			int prize = Singleton<ScoreManager>.GetInstance().GetCurrentScorePrize();
 			
 			mScore+= prize;
 			
