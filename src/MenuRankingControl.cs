@@ -236,9 +236,9 @@ public class MenuRankingControl: MonoBehaviour
 		Singleton<NetClientManager>.GetInstance().Request(NetClientManager.RequestType.REQUEST_TYPE_REQUEST_GET_LEADERBOARD, mLeaderboardList[leaderboardIndex]);
 	}
 
-	void DropdownRegionChanged(Dropdown dropDowRegion, bool isCleanVerbose = true)
+	void DropdownRegionChanged(Dropdown dropDownRegion, bool isCleanVerbose = true)
 	{
-		mDropdownRegionSelectedIndex = dropDowRegion.value;
+		mDropdownRegionSelectedIndex = dropDownRegion.value;
 		if (isCleanVerbose)
 		{
 			CleanLeaderboard();

@@ -32,8 +32,8 @@ public class MenuTypeMultiPlayerControl : MonoBehaviour {
 	void Update () {
     }
 
-    private void DropdownTypeMultiPlayerChanged(Dropdown dropDowTypeMultiplayer) {
-        mDropdownTypeMultiPlayerSelectedIndex = dropDowTypeMultiplayer.value;
+    private void DropdownTypeMultiPlayerChanged(Dropdown dropDownTypeMultiPlayer) {
+        mDropdownTypeMultiPlayerSelectedIndex = dropDownTypeMultiPlayer.value;
         if (mButtonOK != null) {
             mButtonOK.GetComponent<ButtonControl>().mSceneNameLoadedOnClick = mNextSceneNameList [mDropdownTypeMultiPlayerSelectedIndex];
         }

@@ -357,9 +357,9 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
                     break;
                 }
 
-                Navigation temp = toggle.navigation;
-                temp.mode = Navigation.Mode.None;
-                toggle.navigation = temp;
+                Navigation toggleNavigation = toggle.navigation;
+                toggleNavigation.mode = Navigation.Mode.None;
+                toggle.navigation = toggleNavigation;
             }
 
             UpdateDropdownDisplacementForCursorAndList();
@@ -682,7 +682,7 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
         {
             // Gets the inputs by player 1 from the connected controller.
             float dpadHorizontal = Input.GetAxisRaw("Horizontal");
-            float dpadvertical = Input.GetAxisRaw("Vertical");
+            float dpadVertical = Input.GetAxisRaw("Vertical");
 
 
             InputField inputField = mCurrentSelectable.GetComponentInParent<InputField>();
@@ -721,7 +721,7 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
                 mLastPasswordInput = inputField.contentType == InputField.ContentType.Password ? validInputField[0].ToString() : string.Empty;
                 mPasswordInputLastTime = Time.time;
             }
-            else if (dpadvertical != 0)
+            else if (dpadVertical != 0)
             {
                 // An empty field is seeded with the first valid character rather than cycled.
                 if (inputField.text.Length == 0)
@@ -738,7 +738,7 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
                     // Up steps backward and down steps forward through the valid characters,
                     // wrapping at both ends. With "ABC", up on 'A' gives -1 and wraps to 'C'
                     // (index 2), while down on 'C' gives 3 % 3 = 0, which is 'A'.
-                    validIndex = (validIndex + (dpadvertical > 0 ? -1 : 1)) < 0 ? (validInputField.Length - 1) : ((validIndex + (dpadvertical > 0 ? -1 : 1)) % validInputField.Length);
+                    validIndex = (validIndex + (dpadVertical > 0 ? -1 : 1)) < 0 ? (validInputField.Length - 1) : ((validIndex + (dpadVertical > 0 ? -1 : 1)) % validInputField.Length);
 
                     inputField.text = inputField.text.Substring(0, inputField.text.Length - 1);
                     inputField.text += validInputField[validIndex].ToString();
@@ -786,12 +786,12 @@ public class NavigationManager : SingletonMonoBehaviour<NavigationManager>
         if (mIsCurrentSelectableLocked)
         {
             // Gets the inputs by player 1 from the connected controller.
-            float dpadvertical = Input.GetAxisRaw("Vertical");
+            float dpadVertical = Input.GetAxisRaw("Vertical");
 
-            if (dpadvertical != 0)
+            if (dpadVertical != 0)
             {
                 // Down increases the index and up decreases it, held within 0..options.Count - 1.
-                mDropdownCurrentValue = Mathf.Clamp(mDropdownCurrentValue + (dpadvertical < 0 ? 1 : -1), 0, mCurrentSelectable.GetComponent<Dropdown>().options.Count - 1);
+                mDropdownCurrentValue = Mathf.Clamp(mDropdownCurrentValue + (dpadVertical < 0 ? 1 : -1), 0, mCurrentSelectable.GetComponent<Dropdown>().options.Count - 1);
 
                 // Updates the logical pressed toggle.
                 UpdateDropdownDisplacementForCursorAndList();
