@@ -403,13 +403,13 @@ public class GameQuizControl : MonoBehaviour
         GameObject goTextLaunchNormalCategory = GameObject.Find("TextLaunchNormalCategory");
         if (goTextLaunchNormalCategory != null)
         {
-            // The category text ID is found by offset from TEST_TYPE_BRONZE, so the category text IDs
-            // must run in the same order as the quiz levels. For example, level 3 reads
-            // TEXT_ID_MENU_TEST_TYPE_BRONZE + 3.
+            // The category is the quiz level's name, read by offset from TEST_TYPE_BRONZE, so the
+            // category text IDs must run in the same order as the quiz levels. For example, level 3
+            // reads TEXT_ID_MENU_TEST_TYPE_BRONZE + 3.
             goTextLaunchNormalCategory.GetComponent<Text>().text =
                 mIsTestGame
                 ? " "
-                : TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_QUIZ_CATEGORY) + " " + TextManager.GetInstance().GetText((TextManager.TextID)((int)TextManager.TextID.TEXT_ID_MENU_TEST_TYPE_BRONZE + (int)mQuizLevelForNormalMode));
+                : TextManager.GetInstance().GetText(TextManager.TextID.TEXT_ID_QUIZ_CATEGORY) + " " + QuestionGroupManager.GetInstance().GetQuizLevelName(mQuizLevelForNormalMode);
         }
 
         GameObject goTextLaunchPointsNextRank = GameObject.Find("TextLaunchPointsNextRank");
